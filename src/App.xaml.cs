@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace ElmeNex
+{
+    public partial class App : Application
+    {
+    }
+}
