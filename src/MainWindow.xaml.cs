@@ -82,8 +82,10 @@ namespace ElmeNex
 		#region MainWindow
 		public MainWindow()
         {
-            InitializeComponent();
+            // The saved language goes last among the merged dictionaries before the window is
+            // built, so the grid headers' StaticResource lookups find its texts.
             GetLanguage();
+            InitializeComponent();
             // Single-instance check. The current process is among those counted, so more than one
             // process with either name means another copy is already running.
             Process[] localAll = Process.GetProcesses();
@@ -1592,6 +1594,8 @@ namespace ElmeNex
                         }
                         sw.Close();
                     }                    
+                    FilePath = "";
+                    Result.Content = (FindResource("button4") as string) + " " + openFileDialog.FileName;
                     openFileDialog = null;
                 }
             }
@@ -1606,6 +1610,7 @@ namespace ElmeNex
             dataSeries0.DataPoints.Clear();
             dataSeries1.DataPoints.Clear();
             Result.Content = "";           
+            FilePath = "";
         }
         private void MenuExit_Click(object sender, RoutedEventArgs e)
         {
@@ -2187,8 +2192,8 @@ namespace ElmeNex
                     }
                     sw.Close();
                     fs.Close();
+                    Result.Content = (FindResource("tip2") as string) + " " + saveFileDialog.FileName;
                     saveFileDialog = null;
-                    Result.Content = (FindResource("tip2") as string) + " " + GetParent + "//" + GetItem + ".ctg";
                 }
             }
             catch (Exception ex)
