@@ -298,6 +298,7 @@ namespace ElmeNex
 		/// </summary>
 		private void Usb_OnDataRecieved(object sender, DataRecievedEventArgs args)
         {
+            lock (RecieveBuffer)
             switch (Mode)
             {
                 case _Mode.Start:
@@ -506,6 +507,7 @@ namespace ElmeNex
             int pagesum1 = 0;
             int pageCUR1 = 0;
             int pageCUR = 0;
+            lock (RecieveBuffer)
             switch (Mode)
             {
                 case _Mode.Start:
@@ -556,15 +558,15 @@ namespace ElmeNex
                         else
                             Result.Content = (FindResource("tip1") as string) + " " + GetParent + "//" + GetItem + ".ctg";
                     }
-                    // Only the first 65 bytes were examined, and the rest of the buffer is
-                    // discarded along with them.
-                    RecieveBuffer.Clear();
+                    // Only this report's 65 bytes are removed, so a report that arrived before this
+                    // update ran is left for its own queued update.
+                    RecieveBuffer.RemoveRange(0, 65);
                     break;
                 case _Mode.Stop:
                     inBuffer = RecieveBuffer.GetRange(0, 65).ToArray();
                     if (inBuffer[1] == 0xff && inBuffer[2] == 0x57 && inBuffer[3] == 0x4c && inBuffer[4] == 0x81)
                         Tip.Content = (FindResource("string22") as string);
-                    RecieveBuffer.Clear();
+                    RecieveBuffer.RemoveRange(0, 65);
                     break;
                 case _Mode.Download:
                     // The timer is stopped only here, once the closing frame has arrived. The
@@ -730,6 +732,7 @@ namespace ElmeNex
                     this.IsEnabled = true;
                     Download.IsEnabled = true;
                     Button_Download(Download.IsEnabled);                                  
+                    FilePath = "";
                     Result.Content = (FindResource("button4") as string) + " " + NewPath + "//" + "G" + (pageCUR).ToString() + ".ctg";
                     break;
                 default:
@@ -801,47 +804,49 @@ namespace ElmeNex
                         // Basis name. It is read as GB2312 and written in the system ANSI code
                         // page, and its content is digits, dates and enum names. Time and Value
                         // use the current culture both when written and when read.
-                        StreamReader sw = new StreamReader(c, System.Text.Encoding.GetEncoding("gb2312"));
-                        Data_Device.Clear();
-                        dataSeries0.DataPoints.Clear();
-                        dataSeries1.DataPoints.Clear();
-                        _Member member;
-                        DataPoint dataPoint;
-                        DataPoint dataPoint2;
-                        double[] setArry = new double[3];
-                        ReadHistory(setArry);                        
-                        while (!sw.EndOfStream)
+                        using (StreamReader sw = new StreamReader(c, System.Text.Encoding.GetEncoding("gb2312")))
                         {
-                            member = new _Member();
-                            member.NO = int.Parse(sw.ReadLine());
-                            member.Time = DateTime.Parse(sw.ReadLine());
-                            member.Value = float.Parse(sw.ReadLine());
-                            member.Unit = (_Unit)Enum.Parse(typeof(_Unit), sw.ReadLine());
-                            // Any text other than Fe is read as nFe.
-                            if (sw.ReadLine() == _Basis.Fe.ToString())
-                                member.Basis = _Basis.Fe;
-                            else
-                                member.Basis = _Basis.nFe;
-                            float val;
-                            // Each reading goes from its stored unit to μm and then to the unit in
-                            // set.txt, so a file saved in any unit opens in the current one.
-                            val = ThansformtoSourceValue(member.Unit, member.Value);//转换成μm,准备转换成目标单位
-                            member.Unit = (_Unit)Enum.Parse(typeof(_Unit), Enum.GetName(typeof(_Unit), (int)setArry[2]));
-                            val = ThansformtoDestinyValue((_Unit)Enum.Parse(typeof(_Unit), Enum.GetName(typeof(_Unit), (int)setArry[2])), val);
-                            member.Value = val;
-                            Data_Device.Add(member);
-                            dataPoint = new DataPoint();
-                            dataPoint2 = new DataPoint();
-                            dataPoint.XValue = (double)member.NO;
-                            dataPoint.YValue = (double)val;
-                            dataPoint2.XValue = (double)member.NO;
-                            dataPoint2.YValue = (double)val;
-                            dataSeries0.RenderAs = RenderAs.Column;
-                            dataSeries0.DataPoints.Add(dataPoint2);
-                            dataSeries1.RenderAs = RenderAs.Spline;
-                            dataSeries1.DataPoints.Add(dataPoint);
+                            Data_Device.Clear();
+                            dataSeries0.DataPoints.Clear();
+                            dataSeries1.DataPoints.Clear();
+                            _Member member;
+                            DataPoint dataPoint;
+                            DataPoint dataPoint2;
+                            double[] setArry = new double[3];
+                            ReadHistory(setArry);                        
+                            while (!sw.EndOfStream)
+                            {
+                                member = new _Member();
+                                member.NO = int.Parse(sw.ReadLine());
+                                member.Time = DateTime.Parse(sw.ReadLine());
+                                member.Value = float.Parse(sw.ReadLine());
+                                member.Unit = (_Unit)Enum.Parse(typeof(_Unit), sw.ReadLine());
+                                // Any text other than Fe is read as nFe.
+                                if (sw.ReadLine() == _Basis.Fe.ToString())
+                                    member.Basis = _Basis.Fe;
+                                else
+                                    member.Basis = _Basis.nFe;
+                                float val;
+                                // Each reading goes from its stored unit to μm and then to the unit in
+                                // set.txt, so a file saved in any unit opens in the current one.
+                                val = ThansformtoSourceValue(member.Unit, member.Value);//转换成μm,准备转换成目标单位
+                                member.Unit = (_Unit)Enum.Parse(typeof(_Unit), Enum.GetName(typeof(_Unit), (int)setArry[2]));
+                                val = ThansformtoDestinyValue((_Unit)Enum.Parse(typeof(_Unit), Enum.GetName(typeof(_Unit), (int)setArry[2])), val);
+                                member.Value = val;
+                                Data_Device.Add(member);
+                                dataPoint = new DataPoint();
+                                dataPoint2 = new DataPoint();
+                                dataPoint.XValue = (double)member.NO;
+                                dataPoint.YValue = (double)val;
+                                dataPoint2.XValue = (double)member.NO;
+                                dataPoint2.YValue = (double)val;
+                                dataSeries0.RenderAs = RenderAs.Column;
+                                dataSeries0.DataPoints.Add(dataPoint2);
+                                dataSeries1.RenderAs = RenderAs.Spline;
+                                dataSeries1.DataPoints.Add(dataPoint);
+                            }
+                            sw.Close();
                         }
-                        sw.Close();
                         Result.Content = (FindResource("button4") as string) + " " + GetParent + "//" + GetItem + ".ctg";
                     }                    
                 }            
@@ -1216,7 +1221,8 @@ namespace ElmeNex
             // Mode switches after sending. RecieveBuffer is then cleared and the statistics reset,
             // so the first live reading starts at count 1.
             Mode = _Mode.Start;
-            RecieveBuffer.Clear();
+            lock (RecieveBuffer)
+                RecieveBuffer.Clear();
             ClearValue();
             Percent.Content = "";
         }
@@ -1233,7 +1239,8 @@ namespace ElmeNex
             if (usb.SpecifiedDevice != null)
                 usb.SpecifiedDevice.SendData(SEND);
             Mode = _Mode.Stop;
-            RecieveBuffer.Clear();
+            lock (RecieveBuffer)
+                RecieveBuffer.Clear();
         }
         private void Download_Click(object sender, RoutedEventArgs e)
         {
@@ -1258,7 +1265,8 @@ namespace ElmeNex
             if (usb.SpecifiedDevice != null)
                 usb.SpecifiedDevice.SendData(SEND);
             Mode = _Mode.Download;
-            RecieveBuffer.Clear();
+            lock (RecieveBuffer)
+                RecieveBuffer.Clear();
             // A Progress.Value of 0 tells ProgressTask_Completed to take the maximum from the
             // first header.
             Progress.Value = 0;
@@ -1369,44 +1377,46 @@ namespace ElmeNex
                 {
                     if (File.Exists(openFileDialog.FileName))
                     {
-                        StreamReader sw = new StreamReader(openFileDialog.FileName, System.Text.Encoding.GetEncoding("gb2312"));
-                        Data_Device.Clear();
-                        dataSeries0.DataPoints.Clear();
-                        dataSeries1.DataPoints.Clear();
-                        _Member member;
-                        DataPoint dataPoint;
-                        DataPoint dataPoint2;
-                        double[] setArry = new double[3];
-                        ReadHistory(setArry);
-                        while (!sw.EndOfStream)
+                        using (StreamReader sw = new StreamReader(openFileDialog.FileName, System.Text.Encoding.GetEncoding("gb2312")))
                         {
-                            member = new _Member();
-                            member.NO = int.Parse(sw.ReadLine());
-                            member.Time = DateTime.Parse(sw.ReadLine());
-                            member.Value = float.Parse(sw.ReadLine());
-                            member.Unit = (_Unit)Enum.Parse(typeof(_Unit), sw.ReadLine());
-                            if (sw.ReadLine() == _Basis.Fe.ToString())
-                                member.Basis = _Basis.Fe;
-                            else
-                                member.Basis = _Basis.nFe;
-                            float val;
-                            val = ThansformtoSourceValue(member.Unit, member.Value);//转换成μm,准备转换成目标单位
-                            member.Unit = (_Unit)Enum.Parse(typeof(_Unit), Enum.GetName(typeof(_Unit), (int)setArry[2]));
-                            val = ThansformtoDestinyValue((_Unit)Enum.Parse(typeof(_Unit), Enum.GetName(typeof(_Unit), (int)setArry[2])), val);
-                            member.Value = val;
-                            Data_Device.Add(member);
-                            dataPoint = new DataPoint();
-                            dataPoint2 = new DataPoint();
-                            dataPoint.XValue = (double)member.NO;
-                            dataPoint.YValue = (double)val;
-                            dataPoint2.XValue = (double)member.NO;
-                            dataPoint2.YValue = (double)val;
-                            dataSeries0.RenderAs = RenderAs.Column;
-                            dataSeries0.DataPoints.Add(dataPoint2);
-                            dataSeries1.RenderAs = RenderAs.Spline;
-                            dataSeries1.DataPoints.Add(dataPoint);
+                            Data_Device.Clear();
+                            dataSeries0.DataPoints.Clear();
+                            dataSeries1.DataPoints.Clear();
+                            _Member member;
+                            DataPoint dataPoint;
+                            DataPoint dataPoint2;
+                            double[] setArry = new double[3];
+                            ReadHistory(setArry);
+                            while (!sw.EndOfStream)
+                            {
+                                member = new _Member();
+                                member.NO = int.Parse(sw.ReadLine());
+                                member.Time = DateTime.Parse(sw.ReadLine());
+                                member.Value = float.Parse(sw.ReadLine());
+                                member.Unit = (_Unit)Enum.Parse(typeof(_Unit), sw.ReadLine());
+                                if (sw.ReadLine() == _Basis.Fe.ToString())
+                                    member.Basis = _Basis.Fe;
+                                else
+                                    member.Basis = _Basis.nFe;
+                                float val;
+                                val = ThansformtoSourceValue(member.Unit, member.Value);//转换成μm,准备转换成目标单位
+                                member.Unit = (_Unit)Enum.Parse(typeof(_Unit), Enum.GetName(typeof(_Unit), (int)setArry[2]));
+                                val = ThansformtoDestinyValue((_Unit)Enum.Parse(typeof(_Unit), Enum.GetName(typeof(_Unit), (int)setArry[2])), val);
+                                member.Value = val;
+                                Data_Device.Add(member);
+                                dataPoint = new DataPoint();
+                                dataPoint2 = new DataPoint();
+                                dataPoint.XValue = (double)member.NO;
+                                dataPoint.YValue = (double)val;
+                                dataPoint2.XValue = (double)member.NO;
+                                dataPoint2.YValue = (double)val;
+                                dataSeries0.RenderAs = RenderAs.Column;
+                                dataSeries0.DataPoints.Add(dataPoint2);
+                                dataSeries1.RenderAs = RenderAs.Spline;
+                                dataSeries1.DataPoints.Add(dataPoint);
+                            }
+                            sw.Close();
                         }
-                        sw.Close();
                     }
                     // Cleared so that Save asks for a name instead of overwriting the last file
                     // opened from the tree.
@@ -1486,6 +1496,7 @@ namespace ElmeNex
                         dataSeries1.RenderAs = RenderAs.Spline;
                         dataSeries1.DataPoints.Add(dataPoint);
                     }
+                    FilePath = "";
                     Result.Content = (FindResource("button6") as string) + " " + openFileDialog.FileName;
                     openFileDialog = null;
                 }
@@ -1555,44 +1566,46 @@ namespace ElmeNex
                 {
                     if (File.Exists(openFileDialog.FileName))
                     {
-                        StreamReader sw = new StreamReader(openFileDialog.FileName, System.Text.Encoding.GetEncoding("gb2312"));
-                        Data_Device.Clear();
-                        dataSeries0.DataPoints.Clear();
-                        dataSeries1.DataPoints.Clear();
-                        _Member member;
-                        DataPoint dataPoint;
-                        DataPoint dataPoint2;
-                        double[] setArry = new double[3];
-                        ReadHistory(setArry);
-                        while (!sw.EndOfStream)
+                        using (StreamReader sw = new StreamReader(openFileDialog.FileName, System.Text.Encoding.GetEncoding("gb2312")))
                         {
-                            member = new _Member();
-                            member.NO = int.Parse(sw.ReadLine());
-                            member.Time = DateTime.Parse(sw.ReadLine());
-                            member.Value = float.Parse(sw.ReadLine());
-                            member.Unit = (_Unit)Enum.Parse(typeof(_Unit), sw.ReadLine());
-                            if (sw.ReadLine() == _Basis.Fe.ToString())
-                                member.Basis = _Basis.Fe;
-                            else
-                                member.Basis = _Basis.nFe;
-                            float val;
-                            val = ThansformtoSourceValue(member.Unit, member.Value);//转换成μm,准备转换成目标单位
-                            member.Unit = (_Unit)Enum.Parse(typeof(_Unit), Enum.GetName(typeof(_Unit), (int)setArry[2]));
-                            val = ThansformtoDestinyValue((_Unit)Enum.Parse(typeof(_Unit), Enum.GetName(typeof(_Unit), (int)setArry[2])), val);
-                            member.Value = val;
-                            Data_Device.Add(member);
-                            dataPoint = new DataPoint();
-                            dataPoint2 = new DataPoint();
-                            dataPoint.XValue = (double)member.NO;
-                            dataPoint.YValue = (double)val;
-                            dataPoint2.XValue = (double)member.NO;
-                            dataPoint2.YValue = (double)val;
-                            dataSeries0.RenderAs = RenderAs.Column;
-                            dataSeries0.DataPoints.Add(dataPoint2);
-                            dataSeries1.RenderAs = RenderAs.Spline;
-                            dataSeries1.DataPoints.Add(dataPoint);
+                            Data_Device.Clear();
+                            dataSeries0.DataPoints.Clear();
+                            dataSeries1.DataPoints.Clear();
+                            _Member member;
+                            DataPoint dataPoint;
+                            DataPoint dataPoint2;
+                            double[] setArry = new double[3];
+                            ReadHistory(setArry);
+                            while (!sw.EndOfStream)
+                            {
+                                member = new _Member();
+                                member.NO = int.Parse(sw.ReadLine());
+                                member.Time = DateTime.Parse(sw.ReadLine());
+                                member.Value = float.Parse(sw.ReadLine());
+                                member.Unit = (_Unit)Enum.Parse(typeof(_Unit), sw.ReadLine());
+                                if (sw.ReadLine() == _Basis.Fe.ToString())
+                                    member.Basis = _Basis.Fe;
+                                else
+                                    member.Basis = _Basis.nFe;
+                                float val;
+                                val = ThansformtoSourceValue(member.Unit, member.Value);//转换成μm,准备转换成目标单位
+                                member.Unit = (_Unit)Enum.Parse(typeof(_Unit), Enum.GetName(typeof(_Unit), (int)setArry[2]));
+                                val = ThansformtoDestinyValue((_Unit)Enum.Parse(typeof(_Unit), Enum.GetName(typeof(_Unit), (int)setArry[2])), val);
+                                member.Value = val;
+                                Data_Device.Add(member);
+                                dataPoint = new DataPoint();
+                                dataPoint2 = new DataPoint();
+                                dataPoint.XValue = (double)member.NO;
+                                dataPoint.YValue = (double)val;
+                                dataPoint2.XValue = (double)member.NO;
+                                dataPoint2.YValue = (double)val;
+                                dataSeries0.RenderAs = RenderAs.Column;
+                                dataSeries0.DataPoints.Add(dataPoint2);
+                                dataSeries1.RenderAs = RenderAs.Spline;
+                                dataSeries1.DataPoints.Add(dataPoint);
+                            }
+                            sw.Close();
                         }
-                        sw.Close();
                     }                    
                     FilePath = "";
                     Result.Content = (FindResource("button4") as string) + " " + openFileDialog.FileName;
