@@ -160,19 +160,19 @@ namespace ElmeNex
             // The upper and lower limits are drawn as trend lines on both charts, with the lower
             // one in black.
             TrendLine _Up = new TrendLine();
-            _Up.Value = setArry[0]; ;
+            _Up.Value = setArry[0];
             _Up.LineThickness = 1;
             TrendLine _Low = new TrendLine();
-            _Low.Value = setArry[1]; ;
+            _Low.Value = setArry[1];
             _Low.LineThickness = 1;
             _Low.LineColor = new SolidColorBrush(Color.FromArgb(255, 0, 0, 0));
             _Chart.TrendLines.Add(_Up);
             _Chart.TrendLines.Add(_Low);
             TrendLine _Up1 = new TrendLine();
             TrendLine _Low1 = new TrendLine();
-            _Up1.Value = setArry[0]; ;
+            _Up1.Value = setArry[0];
             _Up1.LineThickness = 1;
-            _Low1.Value = setArry[1]; ;
+            _Low1.Value = setArry[1];
             _Low1.LineThickness = 1;
             _Low1.LineColor = new SolidColorBrush(Color.FromArgb(255, 0, 0, 0));
             _Column.TrendLines.Add(_Up1);
